@@ -11,14 +11,11 @@ namespace BepInEx
     {
         public BepInPlugin(string guid, string name, string version)
         {
-            Guid = guid;
             Name = name;
-            Version = version;
         }
 
-        public string Guid { get; }
+        // Le nom du plug-in, que son journal porte.
         public string Name { get; }
-        public string Version { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -30,14 +27,10 @@ namespace BepInEx
             SoftDependency = 2,
         }
 
+        // La doublure du chargeur ne vérifie pas les dépendances : l'hôte charge le mod de voix avant.
         public BepInDependency(string guid, DependencyFlags flags)
         {
-            Guid = guid;
-            Flags = flags;
         }
-
-        public string Guid { get; }
-        public DependencyFlags Flags { get; }
     }
 
     public abstract class BaseUnityPlugin

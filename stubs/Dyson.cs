@@ -65,7 +65,6 @@ public class DysonShell
 public enum EDysonBlueprintType
 {
     None,
-    SingleLayer,
     DysonSphere,
 }
 
