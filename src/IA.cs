@@ -87,7 +87,8 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                 "curl -sG --max-time 12 http://127.0.0.1:8770/",
             };
             // Names appended directly after each prefix, so two prefixes and five names give ten
-            // deny rules, e.g. the plain prefix followed by oui.
+            // deny rules, e.g. the plain prefix followed by oui; the -sG prefix adds one more for
+            // each name with an argument, in the --data-urlencode form, so twelve in all.
             string[] changements = { "oui", "combat", "graines?cap", "fantomes?valider", "sable" };
             var allow = new List<string>();
             var deny = new List<string>();
@@ -99,10 +100,15 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                 foreach (string c in changements)
                 {
                     deny.Add("    \"Bash(" + l + c + ":*)\"");
+                    // Avec -sG, l'argument suit l'adresse : --data-urlencode "cap=1".
+                    if (l.StartsWith("curl -sG") && c.Contains("?"))
+                    {
+                        deny.Add("    \"Bash(" + l + c.Replace("?", " --data-urlencode \\\"") + ":*)\"");
+                    }
                 }
             }
-            // JSON is assembled by concatenation, which stays valid only while the rule texts
-            // contain no quote or backslash characters.
+            // JSON is assembled by concatenation, which stays valid only while every quote or
+            // backslash in the rule texts is escaped, as the --data-urlencode rules do.
             return "{\n  \"permissions\": {\n    \"allow\": [\n  " + string.Join(",\n  ", allow.ToArray()) +
                 "\n    ],\n    \"deny\": [\n  " + string.Join(",\n  ", deny.ToArray()) +
                 "\n    ]\n  }\n}\n";

@@ -29,8 +29,13 @@ namespace JarvisCortex.Tests
             Assert.Equal(new[] { "Bash(curl -s --max-time 12 http://127.0.0.1:8770/:*)", "Bash(curl -sG --max-time 12 http://127.0.0.1:8770/:*)" },
                 permissions.GetProperty("allow").EnumerateArray().Select(x => x.GetString()));
             var refus = permissions.GetProperty("deny").EnumerateArray().Select(x => x.GetString()).ToList();
-            Assert.Equal(10, refus.Count);
+            Assert.Equal(12, refus.Count);
             Assert.Contains("Bash(curl -sG --max-time 12 http://127.0.0.1:8770/fantomes?valider:*)", refus);
+            // La forme des consignes pour les arguments, sur une commande qui change la partie.
+            foreach (string commande in new[] { "fantomes --data-urlencode \"valider=1\"", "graines --data-urlencode \"cap=1\"" })
+            {
+                Assert.Contains(refus, r => ("curl -sG --max-time 12 http://127.0.0.1:8770/" + commande).StartsWith(r.Substring(5, r.Length - 8)));
+            }
             Assert.True(File.Exists(Path.Combine(ia, "NOTES.md")));
             Assert.True(Directory.Exists(Path.Combine(ia, "Perso")));
         }
