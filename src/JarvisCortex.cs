@@ -31,7 +31,7 @@ namespace JarvisCortex
                 if (DateTime.Now - enLigne > TimeSpan.FromMinutes(10d))
                 {
                     enLigne = DateTime.Now;
-                    JarvisApi.Dire(JarvisApi.T("Cortex en ligne.", new object[0]));
+                    JarvisApi.Dire(JarvisApi.T("Cortex en ligne."));
                 }
                 return Guide.Texte;
             }, "/guide : (Cortex) À LIRE EN PREMIER par une IA : qui fait quoi, comment interroger la partie, règles, outils par besoin");
