@@ -166,7 +166,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
         }
 
         /// <summary>
-        /// Dossier d'Jarvis IA.
+        /// Dossier de Jarvis IA.
         /// </summary>
         internal static string Dossier()
         {
