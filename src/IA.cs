@@ -279,7 +279,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
             }
             // Invariant culture makes parsing and formatting use a dot as the decimal separator
             // whatever the system culture is.
-            var fr = System.Globalization.CultureInfo.InvariantCulture;
+            var invariante = System.Globalization.CultureInfo.InvariantCulture;
             // Only names shaped like four, two and two characters joined by dashes are taken;
             // sorting by name orders them chronologically when they hold year, month and day.
             string[] fichiers = Directory.GetFiles(dossier, "????-??-??.txt")
@@ -314,7 +314,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                         string sv = corps.Substring(15).Split(',')[0];
                         double sval;
                         if (double.TryParse(sv.Replace(',', '.'),
-                            System.Globalization.NumberStyles.Float, fr, out sval))
+                            System.Globalization.NumberStyles.Float, invariante, out sval))
                         {
                             seuil = sval;
                         }
@@ -331,7 +331,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                     // Scores above 1.0 are dropped, e.g. 9.99 passes the shape test but is
                     // discarded here.
                     if (!double.TryParse(corps.Substring(0, esp),
-                        System.Globalization.NumberStyles.Float, fr, out score) || score > 1.0)
+                        System.Globalization.NumberStyles.Float, invariante, out score) || score > 1.0)
                     {
                         continue;
                     }
@@ -354,7 +354,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                         // Records the file name, the first 8 characters of the line, the score
                         // with two decimals, the command and the text.
                         bas.Add(Path.GetFileNameWithoutExtension(f) + " " + l.Substring(0, 8) + " "
-                            + score.ToString("0.00", fr) + " [" + cmd + "] " + reste);
+                            + score.ToString("0.00", invariante) + " [" + cmd + "] " + reste);
                     }
                     List<double> sc;
                     if (!parCommande.TryGetValue(cmd, out sc))
@@ -368,9 +368,9 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                 // 0.8 with threshold 0.7 give 3, 0.77 and 1.
                 o.Append("  ").Append(Path.GetFileNameWithoutExtension(f)).Append(" : ")
                     .Append(comprises).Append(", ")
-                    .Append(comprises == 0 ? "-" : (somme / comprises).ToString("0.00", fr))
+                    .Append(comprises == 0 ? "-" : (somme / comprises).ToString("0.00", invariante))
                     .Append(", ").Append(sousSeuil).Append(" (")
-                    .Append(JarvisApi.T("seuil {0}", seuil.ToString("0.00", fr))).Append(")\n");
+                    .Append(JarvisApi.T("seuil {0}", seuil.ToString("0.00", invariante))).Append(")\n");
             }
             // Les moins bien comprises : score moyen, au moins trois occurrences.
             var pires = parCommande.Where(x => x.Key != "?" && x.Value.Count >= 3)
@@ -382,7 +382,7 @@ While the game runs, Jarvis answers in plain text on http://127.0.0.1:8770/ (thi
                 o.Append(JarvisApi.T("Commandes les moins bien comprises (score moyen, nombre) :")).Append('\n');
                 foreach (var p in pires)
                 {
-                    o.Append("  ").Append(p.Key).Append(" : ").Append(p.Value.Average().ToString("0.00", fr))
+                    o.Append("  ").Append(p.Key).Append(" : ").Append(p.Value.Average().ToString("0.00", invariante))
                         .Append(", ").Append(p.Value.Count).Append('\n');
                 }
             }
