@@ -195,7 +195,7 @@ namespace JarvisCortex
                     // Placed cells are summed from nodecps; the maximum is vertexCount times
                     // cpPerVertex, multiplied in long so large shells cannot overflow.
                     for (int i = 1; i < couche.shellCursor; i++) { var co = couche.shellPool[i]; if (co != null && co.id == i) { nCoq++; if (co.nodecps != null) foreach (int c in co.nodecps) cellules += c; cellulesMax += (long)co.vertexCount * co.cpPerVertex; } }
-                    état.Append("- couche ").Append(couche.id).Append(" : rayon ").Append(N(couche.orbitRadius / 1000.0)).Append(" km, ").Append(nNœuds).Append(" nœuds (structure ").Append(Pct2(spN, spNMax)).Append("), ").Append(nCad).Append(" cadres (").Append(Pct2(spC, spCMax)).Append("), ").Append(nCoq).Append(" coques (cellules ").Append(Pct2(cellules, cellulesMax)).Append(")\n");
+                    état.Append("- couche ").Append(couche.id).Append(" : rayon ").Append(N(couche.orbitRadius / 1000.0)).Append(" km, ").Append(nNœuds).Append(" nœuds (structure ").Append(Pct(spN, spNMax)).Append("), ").Append(nCad).Append(" cadres (").Append(Pct(spC, spCMax)).Append("), ").Append(nCoq).Append(" coques (cellules ").Append(Pct(cellules, cellulesMax)).Append(")\n");
                 }
                 // The blueprint object is freed whether or not a code was produced.
                 var bp = DysonBlueprintData.CreateNew();
@@ -216,7 +216,7 @@ namespace JarvisCortex
         /// Percentage with one decimal, or "-" when the maximum is zero; e.g. 3 of 8 gives "37.5
         /// %".
         /// </summary>
-        static string Pct2(long a, long b) => b > 0 ? (100.0 * a / b).ToString("0.#") + " %" : "-";
+        static string Pct(long a, long b) => b > 0 ? (100.0 * a / b).ToString("0.#") + " %" : "-";
 
         // === FICHES D'IMPLANTATION : bâtiments, stations et ce qu'elles échangent ===
         static string LatLong(Vector3 pos)
